@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Start and Update are empty, so these fields have no effect here.
+/// Update makes the Light l fluctuate: its intensity follows mig + amplitut * sin(Time.time).
 /// </summary>
 public class LinghIntensityFluctuate : MonoBehaviour {
 
@@ -12,5 +12,6 @@ public class LinghIntensityFluctuate : MonoBehaviour {
 	void Start () {
 	}
 	void Update () {
+		l.intensity = mig + amplitut * Mathf.Sin(Time.time);
 	}
 }

@@ -81,9 +81,9 @@ public class MouseImpulse : MonoBehaviour {
 		if(!isDead && _canMove){
 			Vector2 pos = rotateJoyStick.position;
 			Vector3 pos2 = transform.position;
-			// Both axes must exceed the 0.03 dead zone, so input straight along one axis does not
-			// turn the player.
-			if(Mathf.Abs(pos.x)>0.03f && Mathf.Abs(pos.y)>0.03f){
+			// The stick turns the player once either axis exceeds the 0.03 dead zone, so input
+			// straight along one axis turns it too.
+			if(Mathf.Abs(pos.x)>0.03f || Mathf.Abs(pos.y)>0.03f){
 				destinationPosition = new Vector3(pos.x, 0, pos.y);
 				// Stick input is turned -45° about Y so screen directions line up with the
 				// diagonal camera offset.
