@@ -77,7 +77,7 @@ namespace UnityEngine {
 
 		internal static void Call(MonoBehaviour b, string method, object value = null) {
 			var m = b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			m?.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
+			m?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : new[] { value }, null);
 		}
 	}
 
