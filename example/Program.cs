@@ -142,7 +142,8 @@ public static class Program {
 
 	static float F(string number) => float.Parse(number, CultureInfo.InvariantCulture);
 
-	static float Yaw(Transform t) => MathF.Round(MathF.Atan2(t.forward.x, t.forward.z) * 180f / MathF.PI, 1);
+	/// <summary>The direction the transform faces, in degrees about Y from +z, to a tenth.</summary>
+	public static float Yaw(Transform t) => MathF.Round(MathF.Atan2(t.forward.x, t.forward.z) * 180f / MathF.PI, 1);
 
 	static void Show() {
 		string level = Application.loadedLevelName;

@@ -33,10 +33,7 @@ public class Tests {
 	static string FinishText => GameObject.Find("finishText").guiText.text;
 	static bool Drawn(string label) => GUI.drawn.Any(b => b.text == label);
 
-	static float Yaw(string name) {
-		var f = GameObject.Find(name).transform.forward;
-		return MathF.Round(MathF.Atan2(f.x, f.z) * 180f / MathF.PI);
-	}
+	static float Yaw(string name) => Program.Yaw(GameObject.Find(name).transform);
 
 	[Fact]
 	public void IntroNamesTheLevelWaitsThenHidesTheText() {
