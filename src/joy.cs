@@ -58,6 +58,8 @@ public class joy : MonoBehaviour {
 				}
 			}else if(Input.GetMouseButtonUp(0)){
 				is_pressed = false;
+				center.transform.localPosition = new Vector3(0f,0f,1f);
+				position = Vector2.zero;
 			}
 			
 		}else{ //touch 
@@ -81,11 +83,13 @@ public class joy : MonoBehaviour {
 			        }
 			    }
 
-			    // Ending or cancelling the tracked finger frees it, so the next new touch can take
-			    // over.
+			    // Ending or cancelling the tracked finger frees it and recentres the stick, so the
+			    // next new touch can take over.
 			    if (Input.GetTouch(i).fingerId == lastFingerId) {
 			        if (Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled) {
 			            lastFingerId = -1;
+			            center.transform.localPosition = new Vector3(0f,0f,1f);
+			            position = Vector2.zero;
 			        }
 			    }
 			}

@@ -206,6 +206,7 @@ namespace UnityEngine {
 
 	public struct Vector2 {
 		public float x, y;
+		public static Vector2 zero => new Vector2();
 		public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2})");
 	}
 

@@ -34,6 +34,7 @@ public class Tests {
 	static bool Drawn(string label) => GUI.drawn.Any(b => b.text == label);
 
 	static float Yaw(string name) => Program.Yaw(GameObject.Find(name).transform);
+	static Vector2 Stick => GameObject.Find("P").GetComponent<joy>().position;
 
 	[Fact]
 	public void IntroNamesTheLevelWaitsThenHidesTheText() {
@@ -64,6 +65,9 @@ public class Tests {
 		Play("key Space up", "wait 0.02");
 		Assert.False(PlayerAnimator.GetBool("walking"));
 		Assert.False(audio.isPlaying);
+		Play("mouse up", "wait 0.04");
+		Assert.Equal(Vector2.zero, Stick);
+		Assert.Equal(45, Yaw("Player"));
 	}
 
 	[Fact]
@@ -75,6 +79,8 @@ public class Tests {
 		Play("touch 2 up", "touch 3 200 300", "wait 0.5");
 		Assert.True(PlayerAt.z > 1);
 		Assert.True(PlayerAnimator.GetBool("walking"));
+		Play("touch 1 up", "wait 0.04");
+		Assert.Equal(Vector2.zero, Stick);
 	}
 
 	[Fact]
