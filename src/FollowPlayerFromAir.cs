@@ -43,7 +43,7 @@ public class FollowPlayerFromAir : MonoBehaviour {
 	void Start(){
 		float f = 5f;
 		if(Application.loadedLevelName.Equals("scene47")){
-			transform.position = t.transform.position+v; 
+			transform.position = t.position+v; 
 		}else{
 			transform.position = middle+v;
 		}

@@ -34,7 +34,7 @@ public class MouseImpulse : MonoBehaviour {
 	}
 
 	void Start () {
-		anim = (Animator)GameObject.Find("basicLPguy").GetComponent<Animator>();
+		anim = GameObject.Find("basicLPguy").GetComponent<Animator>();
 		_canMove = false;
 		destinationPosition = transform.position;
 		cc = gameObject.GetComponent<CharacterController>();

@@ -22,10 +22,10 @@ public class joy : MonoBehaviour {
 		// 0.25*1080/1920, about 0.14.
 		if(Screen.width>Screen.height){
 			transform.position = new Vector3(0.8f+(0.1f*Screen.height/Screen.width),0.2f,0f);
-			transform.localScale = new Vector3(0.25f*((float)Screen.height/(float)Screen.width),0.25f,1f);
+			transform.localScale = new Vector3(0.25f*((float)Screen.height/Screen.width),0.25f,1f);
 		}else{
 			transform.position = new Vector3(0.8f,0.2f-(0.1f*Screen.width/Screen.height),0f);
-			transform.localScale = new Vector3(0.25f,0.25f*((float)Screen.width/(float)Screen.height),1f);
+			transform.localScale = new Vector3(0.25f,0.25f*((float)Screen.width/Screen.height),1f);
 		}
 	}
 
