@@ -71,7 +71,7 @@ public class FinishLevel : MonoBehaviour {
 			bestTime = PlayerPrefs.GetFloat("time"+Application.loadedLevelName);
 		}
 		if(PlayerPrefs.HasKey("timechest"+Application.loadedLevelName)){
-			bestChestTime = PlayerPrefs.GetFloat("timechest"+Application.loadedLevelName);;
+			bestChestTime = PlayerPrefs.GetFloat("timechest"+Application.loadedLevelName);
 		}else{
 			// -1 means "no chest time yet". doAllSaveStuff also treats a stored 0 the same way.
 			bestChestTime = -1;
